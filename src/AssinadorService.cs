@@ -15,9 +15,10 @@ namespace TasktrayMiddlewareCartaoCidadao
         public Stream SignFile(Stream data, string filename)
         {
             int dotIndex = filename.LastIndexOf(".");
-            if(dotIndex >= 0 && filename.Substring(dotIndex) == ".pdf")
+            if(dotIndex >= 0 && filename.Substring(dotIndex).Equals(".pdf", StringComparison.OrdinalIgnoreCase))
             {
                 string filepath = Path.Combine("C:\\TesteAssPdf", Path.GetFileName(filename));
+                Directory.CreateDirectory(Path.GetDirectoryName(filepath));
                 if (File.Exists(filepath))
                 {
                     File.Delete(filepath);
@@ -27,6 +28,7 @@ namespace TasktrayMiddlewareCartaoCidadao
                 {
                     return TempPullFile(filepath);
                 }
+                File.Delete(filepath);
             }
 
             return null;
@@ -108,6 +110,7 @@ namespace TasktrayMiddlewareCartaoCidadao
                         string resultFile = filepath;
                         long retVal = card.SignPDF(signature, pagina, fraX, fraY, "", "", resultFile);
                         assinado = true;
+                        break;
                     }
                 }
             }

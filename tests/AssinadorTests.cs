@@ -57,7 +57,6 @@ namespace TasktrayMiddlewareCartaoCidadao.Tests
         static async Task<HttpResponseMessage> Send(HttpMethod method, string path, string readers = "", string body = null)
         {
             Environment.SetEnvironmentVariable("PTEID_READERS", readers);
-            Directory.CreateDirectory(Folder);
             var trayIcon = Start();
             try
             {
@@ -107,6 +106,8 @@ namespace TasktrayMiddlewareCartaoCidadao.Tests
         public async Task SignFileAnswersTheSignedPdfAndKeepsNoCopy()
         {
             string pdf = "%PDF-1.4\n%%EOF\n";
+            if (Directory.Exists(Folder))
+                Directory.Delete(Folder, true); // as on a machine where the folder was never made
             Assert.Equal(pdf + "%Signed by TITULAR\n", await Body(Send(HttpMethod.Post, "SignFile?filename=a.pdf", "TITULAR", pdf)));
             Assert.Empty(Directory.GetFiles(Folder));
         }
