@@ -107,8 +107,7 @@ namespace TasktrayMiddlewareCartaoCidadao
                         PTEID_PDFSignature signature = new PTEID_PDFSignature(filepath);
                         signature.setSignatureLevel(0);
                         
-                        string resultFile = filepath;
-                        long retVal = card.SignPDF(signature, pagina, fraX, fraY, "", "", resultFile);
+                        card.SignPDF(signature, pagina, fraX, fraY, "", "", filepath);
                         assinado = true;
                         break;
                     }
@@ -136,7 +135,6 @@ namespace TasktrayMiddlewareCartaoCidadao
             {
                 data.CopyTo(fs);
             }
-            return;
         }
 
         private Stream TempPullFile(string filepath)
