@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Dispatcher;
 
@@ -6,21 +7,21 @@ namespace TasktrayMiddlewareCartaoCidadao
 {
     public class CustomHeaderMessageInspector : IDispatchMessageInspector
     {
-        private System.Collections.Generic.Dictionary<string, string> requiredHeaders;
+        private Dictionary<string, string> requiredHeaders;
         public CustomHeaderMessageInspector(Dictionary<string, string> headers)
         {
             this.requiredHeaders = headers ?? new Dictionary<string, string>();
         }
 
-        public object AfterReceiveRequest(ref System.ServiceModel.Channels.Message request, System.ServiceModel.IClientChannel channel, System.ServiceModel.InstanceContext instanceContext)
+        public object AfterReceiveRequest(ref Message request, IClientChannel channel, InstanceContext instanceContext)
         {
             return null;
         }
 
-        public void BeforeSendReply(ref System.ServiceModel.Channels.Message reply, object correlationState)
+        public void BeforeSendReply(ref Message reply, object correlationState)
         {
             // Apply the required headers on the response
-            HttpResponseMessageProperty httpResponseProperty = reply.Properties["httpResponse"] as HttpResponseMessageProperty;
+            HttpResponseMessageProperty httpResponseProperty = reply.Properties[HttpResponseMessageProperty.Name] as HttpResponseMessageProperty;
             foreach (var httpHeader in requiredHeaders)
             {
                 httpResponseProperty.Headers.Add(httpHeader.Key, httpHeader.Value);
